@@ -1,0 +1,112 @@
+using System;
+using System.IO;
+using System.Security.Principal;
+using CLI.Core;
+using ToolsetManagement.Core;
+
+namespace ToolsMgr
+{
+    /// <summary>
+    /// Command that removes every installed toolset. It takes no toolset ID, only the verbose and
+    /// silent flags.
+    /// </summary>
+    class RemoveAlCommand : CLICommand
+    {
+                 #region Overrides
+        public override string HelpSummary
+        {
+            get
+            {
+                return "Removes all toolsets and their components.";
+            }
+        }
+
+        public override string Name
+        {
+            get
+            {
+                return "RemoveAll";
+            }
+        }
+
+        public override string Usage
+        {
+            get
+            {
+                return "RemoveAll";
+            }
+        }
+
+        public override CLI.Core.CLIFlag[] Flags
+        {
+            get
+            {
+                System.Collections.Generic.List<CLI.Core.CLIFlag> flags = new System.Collections.Generic.List<CLI.Core.CLIFlag>();
+                flags.Add(new CLIFlag("Verbose", "v", "Outputs detailed messages during execution."));
+                flags.Add(new CLIFlag("Silent", "s", "Uninstall silently."));
+                return flags.ToArray();
+            }
+        }
+        public override WindowsBuiltInRole RequiredExecutionLevel
+        {
+            get { return WindowsBuiltInRole.Administrator; }
+        }
+        #endregion
+
+        public override int Execute(System.Collections.Generic.List<string> unnamedParameters, System.Collections.Generic.Dictionary<string, string> namedParmaeters, System.Collections.Generic.List<string> flags)
+        {
+            #region Validate Switches & Configure Local Variables
+            // Either the long or the short flag name turns verbose mode on.
+            bool isVerbose = false; // process will run in non-verbose mode if not specified.
+            if (flags.Contains("Verbose") || flags.Contains("v"))
+                isVerbose = true;
+         #endregion
+
+            try
+            {
+                // The handler is attached only for the RemoveAll call and detached afterwards, so
+                // the static event holds no reference to this command once it finishes. A throw
+                // skips the detach.
+                if (isVerbose)  // pipe messages to console if verbose is specified.
+                    ToolsetManager.MessageAvailable += new GenericStaticMessageEventHandler(ToolsetManager_MessageAvailable);
+                ToolsetManager.RemoveAll();
+                if (isVerbose)
+                    ToolsetManager.MessageAvailable -= new GenericStaticMessageEventHandler(ToolsetManager_MessageAvailable);
+            }
+            catch (Exception e)
+            {
+                // Only a failure with a non-empty inner message counts as an error. Any other
+                // exception falls through to exit code 0.
+                if (e.InnerException != null  && e.InnerException.Message != null && e.InnerException.Message.Length > 0)
+                {
+                    Console.WriteLine("Unable to remove all toolsets.");
+                    Console.WriteLine(e.Message);
+                    // The log path is built from the machine-level variable, so it follows
+                    // whatever SetToolsetsAllDirectory last stored there.
+                    string toolsetsLocation = Environment.GetEnvironmentVariable("BREWMP_TOOLSETS_ALL", EnvironmentVariableTarget.Machine);
+                    string strLogfile = toolsetsLocation + "\\Launcher" + "\\error.log";
+                    System.IO.StreamWriter swLogFile = new System.IO.StreamWriter(strLogfile);                    
+                    // The log always gets this fixed line, whatever the actual exception says.
+                    swLogFile.WriteLine("Please close all Brew MP tools in order to proceed with uninstall.");                    
+                    swLogFile.Close();                    
+                    return -1;
+                    
+                }
+                else {
+                
+                return 0;
+                }
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// Echoes each manager message to the console. It is used only in verbose mode.
+        /// </summary>
+        void ToolsetManager_MessageAvailable(GenericMessageEventArgs e)
+        {
+            System.Console.WriteLine(e.Message);
+        }
+
+    }
+}
