@@ -31,6 +31,7 @@ namespace ToolsMgr
             engine.Commands.Add(new DisableCommand());
             engine.Commands.Add(new RemoveCommand());
             engine.Commands.Add(new RemoveAlCommand());
+            engine.Commands.Add(new AreAnyToolsRunning());
 
             return engine.Execute(args);
         }

@@ -81,9 +81,9 @@ namespace ToolsMgr
                 {
                     Console.WriteLine("Unable to remove all toolsets.");
                     Console.WriteLine(e.Message);
-                    // The log path is built from the machine-level variable, so it follows
-                    // whatever SetToolsetsAllDirectory last stored there.
-                    string toolsetsLocation = Environment.GetEnvironmentVariable("BREWMP_TOOLSETS_ALL", EnvironmentVariableTarget.Machine);
+                    // The log path is built from the toolsets root, so it follows whatever
+                    // SetToolsetsAllDirectory last stored.
+                    string toolsetsLocation = ToolsetManager.ToolsetsAllDirectory;
                     string strLogfile = toolsetsLocation + "\\Launcher" + "\\error.log";
                     System.IO.StreamWriter swLogFile = new System.IO.StreamWriter(strLogfile);                    
                     // The log always gets this fixed line, whatever the actual exception says.
