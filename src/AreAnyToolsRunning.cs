@@ -44,9 +44,9 @@ namespace ToolsMgr
         /// </summary>
         public override int Execute(List<string> unnamedParameters, Dictionary<string, string> namedParmaeters, List<string> flags)
         {
+            Boolean verbose = false;
             try
             {
-                Boolean verbose = false;
                 if ((flags.Contains("Verbose")) || (flags.Contains("v")))
                 {
                     verbose = true;
@@ -55,7 +55,7 @@ namespace ToolsMgr
                 if (verbose)
                 {
                     // The handler is static on ToolsetManager, so it is added only for this run
-                    // and removed again after the check.
+                    // and removed again in the finally block, whatever the check does.
                     ToolsetManager.MessageAvailable += new GenericStaticMessageEventHandler(ToolsetManager_MessageAvailable);
                 }
 
@@ -64,11 +64,6 @@ namespace ToolsMgr
                 if (anyToolsRunning == false) 
                 {
                     Console.WriteLine("no");   
-                }
-
-                if (verbose)
-                {
-                    ToolsetManager.MessageAvailable -= new GenericStaticMessageEventHandler(ToolsetManager_MessageAvailable);
                 }
             }
             catch (ToolsetInstructionException e)
@@ -88,6 +83,13 @@ namespace ToolsMgr
                 Console.WriteLine("Unable to test for running tools.");
                 Console.WriteLine(e.Message);
                 return -1;
+            }
+            finally
+            {
+                if (verbose)
+                {
+                    ToolsetManager.MessageAvailable -= new GenericStaticMessageEventHandler(ToolsetManager_MessageAvailable);
+                }
             }
 
             return 0;

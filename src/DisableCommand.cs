@@ -70,9 +70,9 @@ namespace ToolsMgr
                 isFileWriting = true;
                 fw = new FileWriter(); //writes result to file
             }
+            Boolean verbose = false;
             try
             {
-                Boolean verbose = false;
                 // If the verbose flag is specified, register for CLI output messages
                 if ((flags.Contains("Verbose")) || (flags.Contains("v")))
                 {
@@ -85,13 +85,6 @@ namespace ToolsMgr
                 }
 
                 ToolsetManager.Disable();
-
-                // The handler is only removed on success; if Disable throws, it stays attached for
-                // the rest of the process.
-                if (verbose)
-                {
-                    ToolsetManager.MessageAvailable -= new GenericStaticMessageEventHandler(ToolsetManager_MessageAvailable);
-                }
             }
             catch (ToolsetInstructionException e)
             {
@@ -136,6 +129,14 @@ namespace ToolsMgr
                     fw.Close();
                 }
                 return -1;
+            }
+            finally
+            {
+                // The handler is removed whether Disable succeeds or throws.
+                if (verbose)
+                {
+                    ToolsetManager.MessageAvailable -= new GenericStaticMessageEventHandler(ToolsetManager_MessageAvailable);
+                }
             }
 
             // Success writes code 0 and then closes the file; Close is what actually writes the

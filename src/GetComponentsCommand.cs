@@ -68,7 +68,19 @@ namespace ToolsMgr
             // current toolset is looked up instead.
             if (!isCurrent)
             {
-                ToolsetManagement.Core.Toolset[] toolsets = ToolsetManagement.Core.ToolsetManager.GetToolsets();
+                // A store that can't be read is reported, and the search below then finds none.
+                ToolsetManagement.Core.Toolset[] toolsets = new ToolsetManagement.Core.Toolset[0];
+                try
+                {
+                    toolsets = ToolsetManagement.Core.ToolsetManager.GetToolsets();
+                }
+                catch (Exception e)
+                {
+                    if (toFile == true)
+                        fw.WriteOneLine(e.Message);
+                    else
+                        Console.WriteLine(e.Message);
+                }
                 foreach (ToolsetManagement.Core.Toolset toolset in toolsets)
                 {
                     String name = toolset.Name;
@@ -103,9 +115,10 @@ namespace ToolsMgr
 
             //************************ Finally. Actual work begins ************************
 
+            Toolset tset = null;
 			try
             {
-                Toolset tset = ToolsetManager.GetToolset(toolsetID);
+                tset = ToolsetManager.GetToolset(toolsetID);
                 IEnumerable<ToolsetComponent> OptionalComponents = tset.OptionalComponents;
                 if (toFile == true)
                     fw.WriteOneLine("Components for toolset " + toolsetID + isCurrentString);
@@ -220,13 +233,15 @@ namespace ToolsMgr
 				Console.WriteLine(e.Message.ToString());
 			}	
 
+            // A toolset that was found but failed while listing is not reported as missing.
             if (toFile == true)
             {
-                fw.WriteOneLine("Did not find toolset with ID " + toolsetID);
+                if (tset == null)
+                    fw.WriteOneLine("Did not find toolset with ID " + toolsetID);
                 fw.WriteErrorCode(1);
                 fw.Close();
             }
-            else
+            else if (tset == null)
                 Console.WriteLine("Did not find toolset with ID {0}", toolsetID);
 		
 		return 1;

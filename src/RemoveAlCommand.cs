@@ -64,19 +64,17 @@ namespace ToolsMgr
 
             try
             {
-                // The handler is attached only for the RemoveAll call and detached afterwards, so
-                // the static event holds no reference to this command once it finishes. A throw
-                // skips the detach.
+                // The handler is attached only for the RemoveAll call and detached in the finally
+                // block, so the static event holds no reference to this command once it finishes,
+                // even after a throw.
                 if (isVerbose)  // pipe messages to console if verbose is specified.
                     ToolsetManager.MessageAvailable += new GenericStaticMessageEventHandler(ToolsetManager_MessageAvailable);
                 ToolsetManager.RemoveAll();
-                if (isVerbose)
-                    ToolsetManager.MessageAvailable -= new GenericStaticMessageEventHandler(ToolsetManager_MessageAvailable);
             }
             catch (Exception e)
             {
-                // Only a failure with a non-empty inner message counts as an error. Any other
-                // exception falls through to exit code 0.
+                // Every failure gives exit code -1; only one with a non-empty inner message, such
+                // as the list of running tools, also writes error.log.
                 if (e.InnerException != null  && e.InnerException.Message != null && e.InnerException.Message.Length > 0)
                 {
                     Console.WriteLine("Unable to remove all toolsets.");
@@ -85,17 +83,31 @@ namespace ToolsMgr
                     // SetToolsetsAllDirectory last stored.
                     string toolsetsLocation = ToolsetManager.ToolsetsAllDirectory;
                     string strLogfile = toolsetsLocation + "\\Launcher" + "\\error.log";
-                    System.IO.StreamWriter swLogFile = new System.IO.StreamWriter(strLogfile);                    
-                    // The log always gets this fixed line, whatever the actual exception says.
-                    swLogFile.WriteLine("Please close all Brew MP tools in order to proceed with uninstall.");                    
-                    swLogFile.Close();                    
+                    // With no root or no Launcher folder the log can't be written; the failure
+                    // is still reported by the exit code.
+                    try
+                    {
+                        System.IO.StreamWriter swLogFile = new System.IO.StreamWriter(strLogfile);                    
+                        // The log always gets this fixed line, whatever the actual exception says.
+                        swLogFile.WriteLine("Please close all Brew MP tools in order to proceed with uninstall.");                    
+                        swLogFile.Close();                    
+                    }
+                    catch (IOException)
+                    {
+                    }
                     return -1;
                     
                 }
                 else {
-                
-                return 0;
+                Console.WriteLine("Unable to remove all toolsets.");
+                Console.WriteLine(e.Message);
+                return -1;
                 }
+            }
+            finally
+            {
+                if (isVerbose)
+                    ToolsetManager.MessageAvailable -= new GenericStaticMessageEventHandler(ToolsetManager_MessageAvailable);
             }
             return 0;
         }

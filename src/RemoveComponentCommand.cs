@@ -78,8 +78,8 @@ namespace ToolsMgr
              //Special logic to support names with spaces...
             string removeComponent = "";
             // Words from index 1 onward are joined with single spaces, so an unquoted name such as
-            // "My Tool" still matches. With no words the trailing-space trim throws, and the error
-            // is only printed.
+            // "My Tool" still matches. With no words the trailing-space trim throws, and the command
+            // stops with the usage and exit code 1.
             try
             {
                 for (int x = 1; x < unnamedParameters.Count; x++)
@@ -88,8 +88,16 @@ namespace ToolsMgr
                 }
                 removeComponent = removeComponent.Remove(removeComponent.Length - 1);
             }
-            catch(Exception e){
-                System.Console.WriteLine(e.Message.ToString());
+            catch(Exception){
+                if (tofile)
+                {
+                    fw.WriteOneLine("Usage: " + Usage);
+                    fw.WriteErrorCode(1);
+                    fw.Close();
+                }
+                else
+                    System.Console.WriteLine("Usage: {0}", Usage);
+                return 1;
             }
 
             

@@ -85,20 +85,18 @@ namespace ToolsMgr
                 fw = new FileWriter();
             }
              
+            bool isVerbose = false; // process will run in non-verbose mode if not specified.
             try
             {
-                bool isVerbose = false; // process will run in non-verbose mode if not specified.
                 if (flags.Contains("Verbose") || flags.Contains("v"))
                     isVerbose = true;
-                // The handler is attached only for the MakeCurrent call. If MakeCurrent throws,
-                // the detach line is skipped and the handler stays subscribed to the static event.
+                // The handler is attached only for the MakeCurrent call and detached in the
+                // finally block, also when MakeCurrent throws.
                 if (isVerbose)  // pipe messages to console if verbose is specified.
                     ToolsetManager.MessageAvailable += new GenericStaticMessageEventHandler(ToolsetManager_MessageAvailable);
                 // Index 1 is the toolset ID. With no ID this throws and the failure path reports
                 // the out-of-range message.
                 ToolsetManagement.Core.ToolsetManager.MakeCurrent(unnamedParameters[1]);
-                if (isVerbose)
-                    ToolsetManager.MessageAvailable -= new GenericStaticMessageEventHandler(ToolsetManager_MessageAvailable);
 
                 if (tofile)
                 {
@@ -128,6 +126,11 @@ namespace ToolsMgr
                             System.Console.WriteLine("\t{0}", er[x]);
                     }
                 }
+            }
+            finally
+            {
+                if (isVerbose)
+                    ToolsetManager.MessageAvailable -= new GenericStaticMessageEventHandler(ToolsetManager_MessageAvailable);
             }
             // Failures write exit code 1 and close the file writer.
             if (tofile)

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Threading;
+using ToolsetManagement.Core;
 using Xunit;
 
 namespace ToolsMgr.Tests
@@ -203,6 +204,19 @@ namespace ToolsMgr.Tests
         [Fact]
         public void RemoveAllDeletesEveryToolsetButLeavesTheLauncher()
         {
+            // A listener that throws stands for a deletion that fails partway.
+            GenericStaticMessageEventHandler failing = delegate (GenericMessageEventArgs e) { throw new IOException("Disk error."); };
+            ToolsetManager.MessageAvailable += failing;
+            try
+            {
+                string output;
+                Assert.Equal(-1, Run(out output, "RemoveAll"));
+                Assert.Equal("Unable to remove all toolsets.\nDisk error.\n", output);
+            }
+            finally
+            {
+                ToolsetManager.MessageAvailable -= failing;
+            }
             Assert.Equal(0, Run(out _, "RemoveAll"));
             Assert.False(Directory.Exists(sdkDirectory));
             Assert.False(Directory.Exists(Path.Combine(root, "SDK_2.0")));
@@ -293,6 +307,8 @@ namespace ToolsMgr.Tests
             Assert.Equal(1, Run(out output, "GetToolsets"));
             Assert.Contains("Toolsets.xml", output);
             Assert.Equal(1, Run(out output, "gta"));
+            Assert.Equal(1, Run(out output, "GetComponents"));
+            Assert.EndsWith("No toolset specified and no default toolset found.\n", output);
         }
 
         [Fact]
