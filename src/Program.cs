@@ -30,7 +30,7 @@ namespace ToolsMgr
             engine.Commands.Add(new RemoveComponentCommand());
             engine.Commands.Add(new DisableCommand());
             engine.Commands.Add(new RemoveCommand());
-            engine.Commands.Add(new RemoveAlCommand());
+            engine.Commands.Add(new RemoveAllCommand());
             engine.Commands.Add(new AreAnyToolsRunning());
 
             return engine.Execute(args);

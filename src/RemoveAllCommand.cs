@@ -10,7 +10,7 @@ namespace ToolsMgr
     /// Command that removes every installed toolset. It takes no toolset ID, only the verbose and
     /// silent flags.
     /// </summary>
-    class RemoveAlCommand : CLICommand
+    class RemoveAllCommand : CLICommand
     {
                  #region Overrides
         public override string HelpSummary
