@@ -42,7 +42,7 @@ namespace ToolsMgr
         /// Only a false result prints anything; when tools are running nothing is written and the
         /// exit code is still 0, so callers must test the output, not the return value.
         /// </summary>
-        public override int Execute(List<string> unnamedParameters, Dictionary<string, string> namedParmaeters, List<string> flags)
+        public override int Execute(List<string> unnamedParameters, Dictionary<string, string> namedParameters, List<string> flags)
         {
             Boolean verbose = false;
             try

@@ -62,7 +62,7 @@ namespace ToolsMgr
         /// Two unnamed parameters mean an extra argument was given, which turns output to the file
         /// on; the first entry is not read here.
         /// </summary>
-        public override int Execute(List<string> unnamedParameters, Dictionary<string, string> namedParmaeters, List<string> flags)
+        public override int Execute(List<string> unnamedParameters, Dictionary<string, string> namedParameters, List<string> flags)
         {
             bool isFileWriting = false;
             if (unnamedParameters.Count == 2)

@@ -50,23 +50,22 @@ namespace ToolsMgr
         /// taken as given when there are 2 parameters, or 3 with "tofile"; otherwise the current
         /// toolset is used.
         /// </summary>
-        public override int Execute(List<string> unnamedParameters, Dictionary<string, string> namedParmaeters, List<string> flags)
+        public override int Execute(List<string> unnamedParameters, Dictionary<string, string> namedParameters, List<string> flags)
         {
             String toolsetID = "";
             String isCurrentString = ":";
             // This reads the last element, so an empty parameter list would throw here, outside
             // the try block.
             bool toFile = String.Equals((unnamedParameters[unnamedParameters.Count - 1]).ToLower(), "tofile");
-            bool isCurrent = false;
+            bool isToolsetIdGiven = false;
             if (toFile == false && unnamedParameters.Count == 2)
-                isCurrent = true; //toolset ID given
+                isToolsetIdGiven = true; //toolset ID given
             if (toFile == true && unnamedParameters.Count == 3)
-                isCurrent = true; //toolset ID given
+                isToolsetIdGiven = true; //toolset ID given
             if (toFile == true)
                 fw = new FileWriter(); //writes result to file
-            // isCurrent is true when an ID was supplied, despite its name; when it is false, the
-            // current toolset is looked up instead.
-            if (!isCurrent)
+            // With no ID given, the current toolset is looked up instead.
+            if (!isToolsetIdGiven)
             {
                 // A store that can't be read is reported, and the search below then finds none.
                 ToolsetManagement.Core.Toolset[] toolsets = new ToolsetManagement.Core.Toolset[0];

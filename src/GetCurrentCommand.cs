@@ -44,12 +44,12 @@ namespace ToolsMgr
         /// A second unnamed parameter turns on file output. Prints the first toolset marked current
         /// and returns 0.
         /// </summary>
-        public override int Execute(List<string> unnamedParameters, Dictionary<string, string> namedParmaeters, List<string> flags)
+        public override int Execute(List<string> unnamedParameters, Dictionary<string, string> namedParameters, List<string> flags)
         {
-            bool isCurrent = false;
+            bool isFileWriting = false;
             if (unnamedParameters.Count == 2)
             {
-                isCurrent = true;
+                isFileWriting = true;
                 fw = new FileWriter(); //writes result to file
             }
             try
@@ -61,7 +61,7 @@ namespace ToolsMgr
                     String name = toolset.Name;
                     if (toolset.IsCurrent)
                     {
-                        if (isCurrent)
+                        if (isFileWriting)
                         {
                             fw.WriteOneLine(toolset.Name);
                             fw.WriteErrorCode(0);
@@ -75,13 +75,13 @@ namespace ToolsMgr
             }
             catch (Exception e)
             {
-                if (isCurrent)
+                if (isFileWriting)
                     fw.WriteOneLine(e.Message.ToString());
                 else
                     Console.WriteLine(e.Message.ToString());
             }
             // Exit code 1 means there is no current toolset or the lookup failed.
-            if (isCurrent)
+            if (isFileWriting)
             {
                 fw.WriteOneLine("Did not find a current toolset.");
                 fw.WriteErrorCode(1);

@@ -45,12 +45,12 @@ namespace ToolsMgr
         /// Exit codes: 0 prints the directory, 1 means the current toolset has no directory path, 2
         /// means no toolset is current or the lookup threw.
         /// </summary>
-        public override int Execute(List<string> unnamedParameters, Dictionary<string, string> namedParmaeters, List<string> flags)
+        public override int Execute(List<string> unnamedParameters, Dictionary<string, string> namedParameters, List<string> flags)
         {
-            bool isCurrent = false; 
+            bool isFileWriting = false; 
             if (unnamedParameters.Count == 2)
             {
-                isCurrent = true; 
+                isFileWriting = true; 
                 fw = new FileWriter(); //writes result to file
             }
             try
@@ -66,7 +66,7 @@ namespace ToolsMgr
                         // toolset", so it gets its own exit code.
                         if (String.IsNullOrEmpty(Dir))
                         {
-                            if (isCurrent)
+                            if (isFileWriting)
                             {
                                 fw.WriteOneLine("No associated directory.  Corrupt XML?");
                                 fw.WriteErrorCode(1);
@@ -79,7 +79,7 @@ namespace ToolsMgr
                             return 1;
                         }
 
-                        if (isCurrent)
+                        if (isFileWriting)
                         {
                             fw.WriteOneLine(Dir);
                             fw.WriteErrorCode(0);
@@ -95,14 +95,14 @@ namespace ToolsMgr
             }
             catch (Exception e) 
             {
-                if (isCurrent)
+                if (isFileWriting)
                     fw.WriteOneLine(e.Message.ToString());
                 else
                     Console.WriteLine(e.Message.ToString());
 
             }
 
-            if (isCurrent)
+            if (isFileWriting)
             {
                 fw.WriteOneLine("No toolset is current.");
                 fw.WriteErrorCode(2);

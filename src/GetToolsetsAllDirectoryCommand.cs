@@ -43,7 +43,7 @@ namespace ToolsMgr
         /// Prints ToolsetsAllDirectory; exit code 1 when it is empty or null. A second unnamed
         /// parameter turns on file output.
         /// </summary>
-        public override int Execute(List<string> unnamedParameters, Dictionary<string, string> namedParmaeters, List<string> flags)
+        public override int Execute(List<string> unnamedParameters, Dictionary<string, string> namedParameters, List<string> flags)
         {
             String path = ToolsetManager.ToolsetsAllDirectory;
             bool isFileWriting = false; //turn on writing to file 

@@ -43,7 +43,7 @@ namespace ToolsMgr
         /// Lists every installed toolset name. An empty list still returns 0, and an exception
         /// returns 1.
         /// </summary>
-        public override int Execute(List<string> unnamedParameters, Dictionary<string, string> namedParmaeters, List<string> flags)
+        public override int Execute(List<string> unnamedParameters, Dictionary<string, string> namedParameters, List<string> flags)
         {
             bool isFile = false; 
             if (unnamedParameters.Count == 2)

@@ -55,7 +55,7 @@ namespace ToolsMgr
         /// Takes the component name from unnamedParameters[1]; three parameters turn on file
         /// output. Only components of the current toolset are searched, optional ones first.
         /// </summary>
-        public override int Execute(List<string> unnamedParameters, Dictionary<string, string> namedParmaeters, List<string> flags)
+        public override int Execute(List<string> unnamedParameters, Dictionary<string, string> namedParameters, List<string> flags)
         {
             bool isFile= false; 
             if (unnamedParameters.Count == 3)

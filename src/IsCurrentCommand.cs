@@ -44,7 +44,7 @@ namespace ToolsMgr
         /// unnamedParameters[1] is the toolset ID, and a third parameter turns on file output.
         /// Prints True or False with exit code 0.
         /// </summary>
-        public override int Execute(List<string> unnamedParameters, Dictionary<string, string> namedParmaeters, List<string> flags)
+        public override int Execute(List<string> unnamedParameters, Dictionary<string, string> namedParameters, List<string> flags)
         {
             bool isFile = false; 
             if (unnamedParameters.Count == 3)

@@ -53,7 +53,7 @@ namespace ToolsMgr
         }
         #endregion
 
-        public override int Execute(System.Collections.Generic.List<string> unnamedParameters, System.Collections.Generic.Dictionary<string, string> namedParmaeters, System.Collections.Generic.List<string> flags)
+        public override int Execute(System.Collections.Generic.List<string> unnamedParameters, System.Collections.Generic.Dictionary<string, string> namedParameters, System.Collections.Generic.List<string> flags)
         {
             #region Validate Switches & Configure Local Variables
             // Either the long or the short flag name turns verbose mode on.

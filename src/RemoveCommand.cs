@@ -63,7 +63,7 @@ namespace ToolsMgr
 
       private static FileWriter fw;
 
-        public override int Execute(System.Collections.Generic.List<string> unnamedParameters, System.Collections.Generic.Dictionary<string, string> namedParmaeters, System.Collections.Generic.List<string> flags)
+        public override int Execute(System.Collections.Generic.List<string> unnamedParameters, System.Collections.Generic.Dictionary<string, string> namedParameters, System.Collections.Generic.List<string> flags)
         {
             bool tofile = false;
             // A count of 3 means the command word, the ID and the tofile argument. The value of

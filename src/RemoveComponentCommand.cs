@@ -62,7 +62,7 @@ namespace ToolsMgr
       
       private static FileWriter fw;
 
-        public override int Execute(System.Collections.Generic.List<string> unnamedParameters, System.Collections.Generic.Dictionary<string, string> namedParmaeters, System.Collections.Generic.List<string> flags)
+        public override int Execute(System.Collections.Generic.List<string> unnamedParameters, System.Collections.Generic.Dictionary<string, string> namedParameters, System.Collections.Generic.List<string> flags)
         {
             bool tofile = false;
             // Unlike the other commands, this one detects tofile by the literal last word,

@@ -65,7 +65,7 @@ namespace ToolsMgr
      
        private static FileWriter fw;
 
-        public override int Execute(System.Collections.Generic.List<string> unnamedParameters, System.Collections.Generic.Dictionary<string, string> namedParmaeters, System.Collections.Generic.List<string> flags)
+        public override int Execute(System.Collections.Generic.List<string> unnamedParameters, System.Collections.Generic.Dictionary<string, string> namedParameters, System.Collections.Generic.List<string> flags)
         {
             bool tofile = false;
             // A count of 3 means the command word, the path and any third word, which switches on
