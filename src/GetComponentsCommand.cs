@@ -82,7 +82,6 @@ namespace ToolsMgr
                 }
                 foreach (ToolsetManagement.Core.Toolset toolset in toolsets)
                 {
-                    String name = toolset.Name;
                     if (toolset.IsCurrent)
                     {
                         toolsetID = toolset.Name;
@@ -227,9 +226,9 @@ namespace ToolsMgr
 			catch(Exception e)
 			{
                 if (toFile == true)
-                    fw.WriteOneLine(e.Message.ToString());
+                    fw.WriteOneLine(e.Message);
                 else
-				Console.WriteLine(e.Message.ToString());
+				Console.WriteLine(e.Message);
 			}	
 
             // A toolset that was found but failed while listing is not reported as missing.

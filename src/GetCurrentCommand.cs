@@ -58,7 +58,6 @@ namespace ToolsMgr
                 Toolset[] toolsets = ToolsetManager.GetToolsets();
                 foreach (Toolset toolset in toolsets)
                 {
-                    String name = toolset.Name;
                     if (toolset.IsCurrent)
                     {
                         if (isFileWriting)
@@ -76,9 +75,9 @@ namespace ToolsMgr
             catch (Exception e)
             {
                 if (isFileWriting)
-                    fw.WriteOneLine(e.Message.ToString());
+                    fw.WriteOneLine(e.Message);
                 else
-                    Console.WriteLine(e.Message.ToString());
+                    Console.WriteLine(e.Message);
             }
             // Exit code 1 means there is no current toolset or the lookup failed.
             if (isFileWriting)

@@ -58,7 +58,6 @@ namespace ToolsMgr
                 Toolset[] toolsets = ToolsetManager.GetToolsets();
                 foreach (Toolset toolset in toolsets)
                 {
-                    String name = toolset.Name;
                     if (toolset.IsCurrent)
                     {
                         String Dir = toolset.DirectoryPath;
@@ -96,9 +95,9 @@ namespace ToolsMgr
             catch (Exception e) 
             {
                 if (isFileWriting)
-                    fw.WriteOneLine(e.Message.ToString());
+                    fw.WriteOneLine(e.Message);
                 else
-                    Console.WriteLine(e.Message.ToString());
+                    Console.WriteLine(e.Message);
 
             }
 

@@ -81,12 +81,12 @@ namespace ToolsMgr
                 // The file is closed inside the catch; the console path falls through to return 1.
                 if (isFile)
                 {
-                    fw.WriteOneLine(e.Message.ToString());
+                    fw.WriteOneLine(e.Message);
                     fw.WriteErrorCode(1);
                     fw.Close();
                 }
                 else
-                Console.WriteLine(e.Message.ToString());
+                Console.WriteLine(e.Message);
             }
 			return 1;
         }

@@ -116,12 +116,12 @@ namespace ToolsMgr
             {
                 if (isFile)
                 {
-                    fw.WriteOneLine(e.Message.ToString());
+                    fw.WriteOneLine(e.Message);
                     fw.WriteOneLine("Did not find a current toolset.");
                 }
                 else
                 {
-                    Console.WriteLine(e.Message.ToString());
+                    Console.WriteLine(e.Message);
                     Console.WriteLine("Did not find a current toolset.");
                 }
             }

@@ -73,13 +73,13 @@ namespace ToolsMgr
             catch (Exception e)
             {
                 if (isFile)
-                    fw.WriteOneLine(e.Message.ToString());
+                    fw.WriteOneLine(e.Message);
                 else
-                    Console.WriteLine(e.Message.ToString());
+                    Console.WriteLine(e.Message);
             }
 			if (isFile)
             {
-                fw.WriteOneLine("Did not find toolset with ID " + toolsetID.ToString());
+                fw.WriteOneLine("Did not find toolset with ID " + toolsetID);
                 fw.WriteErrorCode(1);
                 fw.Close();
             }

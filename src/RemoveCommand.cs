@@ -88,15 +88,15 @@ namespace ToolsMgr
             catch (Exception e)
             {
                 if (tofile)
-                    fw.WriteOneLine(e.Message.ToString());
+                    fw.WriteOneLine(e.Message);
                 else
-                    System.Console.WriteLine(e.Message.ToString());
+                    System.Console.WriteLine(e.Message);
 
                 // The inner message holds several causes separated by semicolons. Each cause goes
                 // on its own line, sorted so the output order stays fixed.
                 if(e.InnerException != null && e.InnerException.Message != null && e.InnerException.Message.Length > 0)
                 {
-                    string[] er = e.InnerException.Message.ToString().Split(new char[] { ';' });
+                    string[] er = e.InnerException.Message.Split(new char[] { ';' });
                     System.Array.Sort(er);
                     if (tofile)
                     {

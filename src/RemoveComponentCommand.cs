@@ -152,14 +152,14 @@ namespace ToolsMgr
             {
                 if (tofile)
                 {
-                    fw.WriteOneLine(e.Message.ToString());
+                    fw.WriteOneLine(e.Message);
                     // This line prints for any exception, including a failure inside UnInstall,
                     // not only when no current toolset exists.
                     fw.WriteOneLine("Did not find a current toolset.");
                 }
                 else
                 {
-                    System.Console.WriteLine(e.Message.ToString());
+                    System.Console.WriteLine(e.Message);
                     System.Console.WriteLine("Did not find a current toolset.");
                 }
             }

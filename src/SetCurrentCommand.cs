@@ -108,9 +108,9 @@ namespace ToolsMgr
             catch (Exception e)
             {
                 if (tofile)
-                    fw.WriteOneLine(e.Message.ToString());
+                    fw.WriteOneLine(e.Message);
                 else
-                    System.Console.WriteLine(e.Message.ToString());
+                    System.Console.WriteLine(e.Message);
 
                 // The semicolon-separated causes are listed in their original order, unlike
                 // Remove, which sorts them. The inner message is not checked for null or empty

@@ -102,9 +102,9 @@ namespace ToolsMgr
             {
 
                 if (tofile)
-                    fw.WriteOneLine(e.Message.ToString());
+                    fw.WriteOneLine(e.Message);
                 else
-                    System.Console.WriteLine(e.Message.ToString());
+                    System.Console.WriteLine(e.Message);
             }
             // Success returns inside the try block, so this point is reached only after an
             // exception. Exit code 1 marks that failure.
