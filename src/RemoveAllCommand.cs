@@ -75,10 +75,10 @@ namespace ToolsMgr
             {
                 // Every failure gives exit code -1; only one with a non-empty inner message, such
                 // as the list of running tools, also writes error.log.
+                Console.WriteLine("Unable to remove all toolsets.");
+                Console.WriteLine(e.Message);
                 if (e.InnerException != null  && e.InnerException.Message != null && e.InnerException.Message.Length > 0)
                 {
-                    Console.WriteLine("Unable to remove all toolsets.");
-                    Console.WriteLine(e.Message);
                     // The log path is built from the toolsets root, so it follows whatever
                     // SetToolsetsAllDirectory last stored.
                     string toolsetsLocation = ToolsetManager.ToolsetsAllDirectory;
@@ -95,14 +95,8 @@ namespace ToolsMgr
                     catch (IOException)
                     {
                     }
-                    return -1;
-                    
                 }
-                else {
-                Console.WriteLine("Unable to remove all toolsets.");
-                Console.WriteLine(e.Message);
                 return -1;
-                }
             }
             finally
             {
